@@ -21,7 +21,7 @@ namespace RenveRel.KeepWeightin
 		/// Persons.xml sits in the folder of the running assembly, next to the configuration file.
 		/// </summary>
 		string persPath = Path.Combine( Path.GetDirectoryName
-			( Assembly.GetExecutingAssembly().GetName().CodeBase ), "Persons.xml" );
+			( Assembly.GetExecutingAssembly().Location ), "Persons.xml" );
 
 		/// <summary>
 		/// Constructor; reads the file.
@@ -243,7 +243,7 @@ namespace RenveRel.KeepWeightin
 		private DateTime dtCreatedOn;
 		private DateTime dtModifiedOn;
 		private string strConfigFileName = Assembly.GetExecutingAssembly().GetName().Name + ".config";
-		string aaa = Path.GetDirectoryName( Assembly.GetExecutingAssembly().GetName().CodeBase );
+		string aaa = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
 
 		/// <summary>
 		/// Constructor: creates default configuration (if file not found)

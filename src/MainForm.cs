@@ -338,7 +338,7 @@ namespace RenveRel.KeepWeightin
 		/// <summary>
 		/// Folder names
 		/// </summary>
-        public string[] Folders = {Path.GetDirectoryName (Assembly.GetExecutingAssembly().GetName().CodeBase), "kwg", "Data", "Export", "Help.html", "License.html", "Pro.html"};
+        public string[] Folders = {Path.GetDirectoryName (Assembly.GetExecutingAssembly().Location), "kwg", "Data", "Export", "Help.html", "License.html", "Pro.html"};
 
 		/// <summary>
 		/// Main form constructor
@@ -542,7 +542,7 @@ namespace RenveRel.KeepWeightin
 			comboBoxPerson.Items.Clear();
 			for (int iI = 0; iI < persons.Count; iI++)
 			{
-				comboBoxPerson.Items.Add(persons[iI].Description);
+				comboBoxPerson.Items.Add(persons[iI].Name);
 			}
 			// Setting SelectedIndex fires SelectedIndexChanged and loads that person's last
 			// weight. With no persons, nothing is selected and the weight box keeps its text.
@@ -950,9 +950,11 @@ namespace RenveRel.KeepWeightin
 				return "";
 			}
 
-			// Names match ??????.kwg, the month files. They are tried in reverse listing order,
-			// and the first file holding a matching entry decides the result.
+			// Names match ??????.kwg, the month files. Sorted, yyyyMM names are in month order,
+			// so they are tried from the latest month back, and the first file holding a
+			// matching entry decides the result.
 			straFilesList = Directory.GetFiles(strFolder, "??????." + Folders[1]);
+			Array.Sort(straFilesList);
 			Array.Reverse(straFilesList);
 
 			for (int iI = 0; iI < straFilesList.Length; iI++)

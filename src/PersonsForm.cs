@@ -29,7 +29,7 @@ namespace RenveRel.KeepWeightin
 	    private System.Windows.Forms.Label labelHeight;
 	    private System.Windows.Forms.Label labelHeightUnit;
 	    private System.Windows.Forms.TextBox textBoxHeight;
-	    private PersonList persons;
+	    private Persons persons;
 	    private AppSettings configuration;
 	    
 	    protected override void Dispose(bool disposing)
@@ -211,7 +211,7 @@ namespace RenveRel.KeepWeightin
 		    }
 
 	    /* Public Form Methods */
-	    public PersonsForm(PersonList inPersons, AppSettings inConfiguration)
+	    public PersonsForm(Persons inPersons, AppSettings inConfiguration)
 		    {
 		    persons = inPersons;
 		    configuration = inConfiguration;

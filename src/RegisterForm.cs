@@ -24,7 +24,7 @@ namespace RenveRel.KeepWeightin
 	    private System.Windows.Forms.LinkLabel linkLabelAdvantages;
 	    internal string[] saStringData;
 	    internal string[] saFileData;
-	    private Device device;
+	    private LicenseManager device;
 
 	    protected override void Dispose(bool disposing)
 		    {
@@ -142,7 +142,7 @@ namespace RenveRel.KeepWeightin
 		    }
 
 	    /* Public Form Methods */
-	    public RegisterForm(string[] straProductData, string[] straFilesData, Device inDevice)
+	    public RegisterForm(string[] straProductData, string[] straFilesData, LicenseManager inDevice)
 		    {
 		    InitializeComponent();
 		    // device has to be set before getInstallId, which reads from it.
@@ -170,7 +170,7 @@ namespace RenveRel.KeepWeightin
 	    /* Private Form Methods */
 	    private void getInstallId()
 		    {
-		    linkLabelInstallId.Text = device.getDisplayInstallId();
+		    linkLabelInstallId.Text = device.GetPrivateKey();
 		    }
 
 	    private void menuItemDone_Click(object objSender, System.EventArgs eEventArgs)
@@ -208,7 +208,7 @@ namespace RenveRel.KeepWeightin
 		    // Only Done triggers the key check, and Cancel closes without it.
 		    if (DialogResult == DialogResult.OK)
 			    {
-			    if (this.device.verifyLicense(textBoxKey.Text) == true)
+			    if (this.device.IsKeyValid(textBoxKey.Text) == true)
 				    {
 				    // A valid key is written to pro.key in the same directory, replacing any
 				    // earlier file.

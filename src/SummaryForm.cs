@@ -469,7 +469,7 @@ namespace RenveRel.KeepWeightin
 
 		void miEdit_Click(System.Object sender, System.EventArgs e)
 		{
-			InputForm f2 = new InputForm( true, boRegistered,
+			MainForm f2 = new MainForm( true, boRegistered,
 				(string[])aSummaryLines[listViewSummary.SelectedIndices[0]], config );
 
 			f2.ShowDialog();

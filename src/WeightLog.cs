@@ -158,7 +158,7 @@ namespace RenveRel.KeepWeightin
 				XmlNodeList list;
 				if (this.boolRegistered) {
 					// Unregistered copies store every entry under the person key "0000".
-					list = file.SelectNodes(this.paths[1]+"/it[@ps='"+persons.Primary.Key+"']");
+					list = file.SelectNodes(this.paths[1]+"/it[@ps='"+persons.SelectedPerson.Id+"']");
 				}else{
 					list = file.SelectNodes(this.paths[1]+"/it[@ps='0000']");
 				}
@@ -203,9 +203,9 @@ namespace RenveRel.KeepWeightin
 			double dBMI=0;
 
 			if (this.boolRegistered) {
-				list = file.SelectNodes(this.paths[1]+"/it[@ps='"+persons.Primary.Key+"']");
-				if (this.persons.Primary.Height!=""){
-					height = Convert.ToInt32(this.persons.Primary.Height);
+				list = file.SelectNodes(this.paths[1]+"/it[@ps='"+persons.SelectedPerson.Id+"']");
+				if (this.persons.SelectedPerson.Height!=""){
+					height = Convert.ToInt32(this.persons.SelectedPerson.Height);
 				}
 			}else{
 				list = file.SelectNodes(this.paths[1]+"/it[@ps='0000']");
@@ -233,9 +233,10 @@ namespace RenveRel.KeepWeightin
 				if (height>0){
 					// BMI is weight times 10000 over height squared, with height in centimetres.
 					// Example: 70 at 175 gives 700000/30625 = 22.857, which rounds to 22.9. When
-					// UnitSystem is "1" the result is also multiplied by 703.
+					// UnitSystem is "1" (lbs, inches) the factor is 703 instead of 10000: 150 at
+					// 65 gives 105450/4225 = 24.96, which rounds to 25.
 					dBMI=System.Convert.ToDouble(record.Attributes["wg"].Value, CultureInfo.InvariantCulture)*100*100/(height*height);
-					if (this.configuration.UnitSystem=="1"){dBMI=dBMI*703;}
+					if (this.configuration.UnitSystem=="1"){dBMI=dBMI*703/10000;}
 					dBMI=System.Math.Round(dBMI,1);
 					BMI=dBMI.ToString().Replace(".",CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
 					strBMI=", "+BMI;
@@ -284,7 +285,7 @@ namespace RenveRel.KeepWeightin
 
 				string fileName=Path.Combine(outboxPath,Path.GetFileNameWithoutExtension(path));
 				if (this.boolRegistered) {
-					fileName=fileName+"_"+persons.Primary.Name;
+					fileName=fileName+"_"+persons.SelectedPerson.Name;
 				}
 				fileName=fileName+".csv";
 				// StreamWriter replaces any earlier export of the same month and person.
