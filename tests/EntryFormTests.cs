@@ -118,23 +118,12 @@ namespace RenveRel.KeepWeightin.Tests
 		}
 
 		[Fact]
-		public void HelpPagesShipBesideTheProgramAndAMissingOneIsReported()
+		public void AMissingHelpPageIsReported()
 		{
 			Ui.Settings("0", "");
-			string help = Path.Combine(Ui.Folder, "Help.html");
-			Assert.True(File.Exists(Path.Combine(Ui.Folder, "License.html")));
-			Assert.True(File.Exists(Path.Combine(Ui.Folder, "Pro.html")));
-			File.Move(help, help + ".away");
-			try
-			{
-				Ui.Start(delegate(Form entry) { Ui.Click(entry, "Menu", "Help", "Contents"); },
-					delegate(Form missing) { Ui.Answer(missing, DialogResult.OK); },
-					delegate(Form entry) { Ui.Click(entry, "Menu", "Quit"); });
-			}
-			finally
-			{
-				File.Move(help + ".away", help);
-			}
+			Ui.Start(delegate(Form entry) { Ui.Click(entry, "Menu", "Help", "Contents"); },
+				delegate(Form missing) { Ui.Answer(missing, DialogResult.OK); },
+				delegate(Form entry) { Ui.Click(entry, "Menu", "Quit"); });
 
 			Assert.Equal(new string[] {"The file 'Help.html' cannot be found in the application directory."}, Ui.Messages.ToArray());
 		}

@@ -70,11 +70,7 @@ namespace RenveRel.KeepWeightin.Tests
 		{
 			// No key is made: the entry form starts free, and the test begins behind the check
 			// by taking the registered path that CheckRegistration would have opened.
-			AppSettings settings = Ui.Settings("0", "");
-			Persons persons = new Persons(settings);
-			persons.AddPerson(new Person("Anna", "0001", "170"));
-			persons.SavePersons();
-			Ui.Month("202601", new string[] {"05", "0830", "0000", "80.0", ""}, new string[] {"05", "0900", "0001", "60.0", ""});
+			Ui.DefaultAndAnna();
 			string[] picked = null;
 			Ui.Run(delegate
 			{

@@ -248,11 +248,7 @@ namespace RenveRel.KeepWeightin.Tests
 		[Fact]
 		public void ProSummaryShowsTheChosenPersonsMonthsAndExportsUnderTheName()
 		{
-			AppSettings settings = Ui.Settings("0", "");
-			Persons persons = new Persons(settings);
-			persons.AddPerson(new Person("Anna", "0001", "170"));
-			persons.SavePersons();
-			Ui.Month("202601", new string[] {"05", "0830", "0000", "80.0", ""}, new string[] {"05", "0900", "0001", "60.0", ""});
+			AppSettings settings = Ui.DefaultAndAnna();
 			Ui.Month("202602", new string[] {"01", "0900", "0001", "61.0", ""});
 			string[][] rows = null;
 			using (MainForm entry = new MainForm(false, false, null, null))

@@ -55,6 +55,20 @@ namespace RenveRel.KeepWeightin.Tests
 		}
 
 		/// <summary>
+		/// Pro data: the persons Default (0000) and Anna (0001, 170 cm), and January 2026 with one
+		/// entry for each.
+		/// </summary>
+		public static AppSettings DefaultAndAnna()
+		{
+			AppSettings settings = Settings("0", "");
+			Persons persons = new Persons(settings);
+			persons.AddPerson(new Person("Anna", "0001", "170"));
+			persons.SavePersons();
+			Month("202601", new string[] {"05", "0830", "0000", "80.0", ""}, new string[] {"05", "0900", "0001", "60.0", ""});
+			return settings;
+		}
+
+		/// <summary>
 		/// Writes a month file, Data/yyyyMM.kwg, in the program's format. Each entry is
 		/// day, HHmm time, person ID, weight and comment.
 		/// </summary>
