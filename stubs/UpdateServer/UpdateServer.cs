@@ -5,7 +5,6 @@
 // reaches it through the http_proxy environment variable, which Mono's HttpWebRequest honours.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
