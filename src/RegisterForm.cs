@@ -104,10 +104,10 @@ namespace RenveRel.KeepWeightin
 		    this.linkLabelInstallId.Font = new System.Drawing.Font("Segoe Condensed", 14F, System.Drawing.FontStyle.Regular);
 		    this.linkLabelInstallId.Location = new System.Drawing.Point(3, 93);
 		    this.linkLabelInstallId.Name = "linkLabelInstallId";
-		    this.linkLabelInstallId.Size = new System.Drawing.Size(170, 22);
+		    this.linkLabelInstallId.Size = new System.Drawing.Size(170, 24);
 		    this.linkLabelInstallId.TabIndex = 2;
 		    this.linkLabelInstallId.Text = "XXXXXXXXXX";
-		    this.linkLabelInstallId.TextAlign = System.Drawing.ContentAlignment.TopCenter;
+		    this.linkLabelInstallId.TextAlign = System.Drawing.ContentAlignment.TopLeft;
 		    this.linkLabelInstallId.Click += new System.EventHandler(this.linkLabelInstallId_Click);
 		    //
 		    // linkLabelAdvantages
@@ -119,7 +119,7 @@ namespace RenveRel.KeepWeightin
 		    this.linkLabelAdvantages.Size = new System.Drawing.Size(170, 22);
 		    this.linkLabelAdvantages.TabIndex = 1;
 		    this.linkLabelAdvantages.Text = "And get these advantages!";
-		    this.linkLabelAdvantages.TextAlign = System.Drawing.ContentAlignment.TopCenter;
+		    this.linkLabelAdvantages.TextAlign = System.Drawing.ContentAlignment.TopLeft;
 		    this.linkLabelAdvantages.Click += new System.EventHandler(this.linkLabelAdvantages_Click);
 		    //
 		    // RegisterForm

@@ -118,12 +118,23 @@ namespace RenveRel.KeepWeightin.Tests
 		}
 
 		[Fact]
-		public void AMissingHelpPageIsReported()
+		public void HelpPagesShipBesideTheProgramAndAMissingOneIsReported()
 		{
 			Ui.Settings("0", "");
-			Ui.Start(delegate(Form entry) { Ui.Click(entry, "Menu", "Help", "Contents"); },
-				delegate(Form missing) { Ui.Answer(missing, DialogResult.OK); },
-				delegate(Form entry) { Ui.Click(entry, "Menu", "Quit"); });
+			string help = Path.Combine(Ui.Folder, "Help.html");
+			Assert.True(File.Exists(Path.Combine(Ui.Folder, "License.html")));
+			Assert.True(File.Exists(Path.Combine(Ui.Folder, "Pro.html")));
+			File.Move(help, help + ".away");
+			try
+			{
+				Ui.Start(delegate(Form entry) { Ui.Click(entry, "Menu", "Help", "Contents"); },
+					delegate(Form missing) { Ui.Answer(missing, DialogResult.OK); },
+					delegate(Form entry) { Ui.Click(entry, "Menu", "Quit"); });
+			}
+			finally
+			{
+				File.Move(help + ".away", help);
+			}
 
 			Assert.Equal(new string[] {"The file 'Help.html' cannot be found in the application directory."}, Ui.Messages.ToArray());
 		}
