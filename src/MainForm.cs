@@ -422,7 +422,7 @@ namespace RenveRel.KeepWeightin
 					labelComments.Visible = false;
 				}
 
-				textBoxWeight.Text = measurement[7].Replace(CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator, ".");
+				textBoxWeight.Text = measurement[7].Replace(".", CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
 				labelUnit.Text = settings.WeightUnit;
 			}
 			else
@@ -1000,8 +1000,9 @@ namespace RenveRel.KeepWeightin
         {
             if (this.DialogResult == DialogResult.OK)
             {
-                // An empty weight cancels closing and returns focus, so nothing is stored without
-                // a weight. The culture's separator is written to the file as '.'.
+                // An empty weight cancels closing, clears the OK so that a later close stores
+                // nothing, and returns focus, so nothing is stored without a weight. The
+                // culture's separator is written to the file as '.'.
                 if (textBoxWeight.Text != "")
                 {
                     Cursor.Current = Cursors.WaitCursor;
@@ -1012,6 +1013,7 @@ namespace RenveRel.KeepWeightin
                 else
                 {
                     e.Cancel = true;
+                    this.DialogResult = DialogResult.None;
                     textBoxWeight.Focus();
                 }
             }

@@ -186,7 +186,8 @@ namespace RenveRel.KeepWeightin
 	    private void linkLabelInstallId_Click(object objSender, System.EventArgs eEventArgs)
 		    {
 			Process prwProcess = Process.Start(new ProcessStartInfo("http://www.vendor.example/products/keep-weightin",null));
-			prwProcess.Dispose();
+			// The shell may hand the address to a running browser and return no process.
+			if (prwProcess != null) prwProcess.Dispose();
 		    }
 
 	    private void linkLabelAdvantages_Click(object objSender, System.EventArgs eEventArgs)

@@ -480,6 +480,7 @@ namespace RenveRel.KeepWeightin
 			{
 				miDeleteDialog( null, null );
 			}
+			f2.Dispose();
 			// Reinitialize the small screen after re-showing the summary screen.
 			this.Show();
 		}

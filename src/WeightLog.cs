@@ -85,7 +85,8 @@ namespace RenveRel.KeepWeightin
 						// open up a browser window to the product's page.
 						if (result == DialogResult.Yes) { 
 							Process p=Process.Start(new ProcessStartInfo("http://www.mobileapps.example/products/keep-weightin",null));
-							p.Dispose();
+							// The shell may hand the address to a running browser and return no process.
+							if (p!=null) {p.Dispose();}
 						}
 					}		
 				}
@@ -238,7 +239,7 @@ namespace RenveRel.KeepWeightin
 					dBMI=System.Convert.ToDouble(record.Attributes["wg"].Value, CultureInfo.InvariantCulture)*100*100/(height*height);
 					if (this.configuration.UnitSystem=="1"){dBMI=dBMI*703/10000;}
 					dBMI=System.Math.Round(dBMI,1);
-					BMI=dBMI.ToString().Replace(".",CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+					BMI=dBMI.ToString(CultureInfo.InvariantCulture).Replace(".",CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
 					strBMI=", "+BMI;
 				}
 				// Later code reads this array by position. Index 4 is the comment, 5 is the raw
@@ -270,6 +271,7 @@ namespace RenveRel.KeepWeightin
 		// We export user's weight reports to a CSV file.
 		public string ExportToCsv(string path)
 		{
+			TextWriter csvFile=null;
 			try{
 				string data;
 				// Where do we store the Reports, we'll call it Outbox folder.
@@ -289,7 +291,7 @@ namespace RenveRel.KeepWeightin
 				}
 				fileName=fileName+".csv";
 				// StreamWriter replaces any earlier export of the same month and person.
-				TextWriter csvFile= new StreamWriter(fileName);
+				csvFile= new StreamWriter(fileName);
 
 				//We receive all weight registers from the selected file.
 				ArrayList weights = this.ParseWeighIns(path);
@@ -325,6 +327,8 @@ namespace RenveRel.KeepWeightin
 				return fileName;
 					
 			}catch{
+				// A writer left open by a failed step is closed, so the file is released.
+				if (csvFile!=null) {csvFile.Close();}
 				return null;
 			}
 		}
