@@ -411,7 +411,8 @@ namespace RenveRel.KeepWeightin
 			if (isEditMode)
 			{
 				// Fields used from measurement are [4] comments, [6] date and time in one string,
-				// and [7] weight. StoreMeasurement also reads [8] as the person ID. Both pickers
+				// and [7] weight, which ParseWeighIns already gives with the culture's separator
+				// that the key filter takes. StoreMeasurement also reads [8] as the person ID. Both pickers
 				// get the same parsed value and each shows its own part.
 				dtpDate.Value = DateTime.Parse(measurement[6]);
 				dtpTime.Value = DateTime.Parse(measurement[6]);
@@ -422,7 +423,7 @@ namespace RenveRel.KeepWeightin
 					labelComments.Visible = false;
 				}
 
-				textBoxWeight.Text = measurement[7].Replace(".", CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+				textBoxWeight.Text = measurement[7];
 				labelUnit.Text = settings.WeightUnit;
 			}
 			else
