@@ -49,8 +49,8 @@ namespace RenveRel.KeepWeightin
 				// programing url encoded style
 				StringBuilder sb = new StringBuilder();
 				// product[0] is the name and product[1] is the version. Both are form-encoded.
-				sb.Append("product="+HttpUtil.encode(this.product[0]));
-				sb.Append("&version="+HttpUtil.encode(this.product[1]));
+				sb.Append("product="+WebUtility.UrlEncode(this.product[0]));
+				sb.Append("&version="+WebUtility.UrlEncode(this.product[1]));
 				byte[] data = Encoding.UTF8.GetBytes(sb.ToString());
 				myConnection.ContentLength = data.Length;
 				using (Stream stOut = myConnection.GetRequestStream())
