@@ -243,7 +243,7 @@ namespace RenveRel.KeepWeightin
 		private DateTime dtCreatedOn;
 		private DateTime dtModifiedOn;
 		private string strConfigFileName = Assembly.GetExecutingAssembly().GetName().Name + ".config";
-		string aaa = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
+		string strConfigFolder = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
 
 		/// <summary>
 		/// Constructor: creates default configuration (if file not found)
@@ -253,7 +253,7 @@ namespace RenveRel.KeepWeightin
 		{
 			// Field initializers run before this body, so the folder is already known when the
 			// file name is made absolute.
-			strConfigFileName = Path.Combine( aaa, strConfigFileName );
+			strConfigFileName = Path.Combine( strConfigFolder, strConfigFileName );
 
 			// If the file is missing or an element is absent, the fields not yet read stay null.
 			try

@@ -656,26 +656,26 @@ namespace RenveRel.KeepWeightin
 				xmlDoc.AppendChild(root);
 			}
 
-			XmlElement newRoot = xmlDoc.CreateElement("it");
-			newRoot.SetAttribute("dt", day);
-			newRoot.SetAttribute("tm", hour + minute);
+			XmlElement newEntry = xmlDoc.CreateElement("it");
+			newEntry.SetAttribute("dt", day);
+			newEntry.SetAttribute("tm", hour + minute);
 			// The person ID is the selected person for a new Pro entry. When editing in Pro it is
 			// the entry's own person (measurement[8]), and it is 0000 for converted or
 			// unregistered entries.
 			if (IsRegistered && !isEditMode && !isConverted)
 			{
-				newRoot.SetAttribute("ps", this.persons[this.comboBoxPerson.SelectedIndex].Id);
+				newEntry.SetAttribute("ps", this.persons[this.comboBoxPerson.SelectedIndex].Id);
 			}
 			else if (IsRegistered && !isConverted)
 			{
-				newRoot.SetAttribute("ps", measurement[8]);
+				newEntry.SetAttribute("ps", measurement[8]);
 			}
 			else
 			{
-				newRoot.SetAttribute("ps", "0000");
+				newEntry.SetAttribute("ps", "0000");
 			}
-			newRoot.SetAttribute("wg", weight);
-			newRoot.SetAttribute("cm", comments);
+			newEntry.SetAttribute("wg", weight);
+			newEntry.SetAttribute("cm", comments);
 
 			// Entries stay sorted by day, then time, compared as numbers: tm "0830" becomes 830.
 			// HHmm never exceeds 2359, so Int16 is enough. An entry with an equal day and time
@@ -687,25 +687,25 @@ namespace RenveRel.KeepWeightin
 			{
 				foreach (XmlNode childNode in xmlDoc.DocumentElement.ChildNodes)
 				{
-					if (Convert.ToInt16(newRoot.Attributes["dt"].Value) < Convert.ToInt16(childNode.Attributes["dt"].Value))
+					if (Convert.ToInt16(newEntry.Attributes["dt"].Value) < Convert.ToInt16(childNode.Attributes["dt"].Value))
 					{
 						// Breaking right after the insert means the foreach never continues over
 						// the changed child list.
-						xmlDoc.DocumentElement.InsertBefore(newRoot, childNode);
+						xmlDoc.DocumentElement.InsertBefore(newEntry, childNode);
 						blInsertDone = true;
 						break;
 					}
-					else if (Convert.ToInt16(newRoot.Attributes["dt"].Value) == Convert.ToInt16(childNode.Attributes["dt"].Value))
+					else if (Convert.ToInt16(newEntry.Attributes["dt"].Value) == Convert.ToInt16(childNode.Attributes["dt"].Value))
 					{
-						if (Convert.ToInt16(newRoot.Attributes["tm"].Value) < Convert.ToInt16(childNode.Attributes["tm"].Value))
+						if (Convert.ToInt16(newEntry.Attributes["tm"].Value) < Convert.ToInt16(childNode.Attributes["tm"].Value))
 						{
-							xmlDoc.DocumentElement.InsertBefore(newRoot, childNode);
+							xmlDoc.DocumentElement.InsertBefore(newEntry, childNode);
 							blInsertDone = true;
 							break;
 						}
-						else if (Convert.ToInt16(newRoot.Attributes["tm"].Value) == Convert.ToInt16(childNode.Attributes["tm"].Value))
+						else if (Convert.ToInt16(newEntry.Attributes["tm"].Value) == Convert.ToInt16(childNode.Attributes["tm"].Value))
 						{
-							xmlDoc.DocumentElement.InsertAfter(newRoot, childNode);
+							xmlDoc.DocumentElement.InsertAfter(newEntry, childNode);
 							blInsertDone = true;
 							break;
 						}
@@ -714,7 +714,7 @@ namespace RenveRel.KeepWeightin
 			}
 			if (blInsertDone == false)
 			{
-				xmlDoc.DocumentElement.AppendChild(newRoot);
+				xmlDoc.DocumentElement.AppendChild(newEntry);
 			}
 			xmlDoc.Save(strFile);
 		}

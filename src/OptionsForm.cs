@@ -95,7 +95,7 @@ namespace RenveRel.KeepWeightin
 		    this.labelMeasurements.Size = new System.Drawing.Size(170, 22);
 		    this.labelMeasurements.Text = "Measurement System:";
 		    //
-		    // comboBoxMesaurements
+		    // comboBoxMeasurements
 		    //
 		    this.comboBoxMeasurements.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right ;
 		    this.comboBoxMeasurements.BackColor = System.Drawing.SystemColors.Info;

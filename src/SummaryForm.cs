@@ -40,7 +40,7 @@ namespace RenveRel.KeepWeightin
 		ArrayList aSummaryLines = null;
 		private int iMonthSelected;
 
-		private bool iPocketPc = true;
+		private bool boPocketPc = true;
 
 		/// <summary>
 		/// Constructor: initializes components and loads the data.
@@ -60,7 +60,7 @@ namespace RenveRel.KeepWeightin
 			//
 			InitializeComponent();
 
-			if ( iPocketPc )
+			if ( boPocketPc )
 			{
 				tableCalc = new WeightLog( persons, config, straFiles, straProduct, boRegistered );
 
@@ -511,7 +511,7 @@ namespace RenveRel.KeepWeightin
 			this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
 			this.SuspendLayout();
 
-			// Form1
+			// SummaryForm
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			this.AutoScroll = true;
@@ -520,7 +520,7 @@ namespace RenveRel.KeepWeightin
 			this.mainMenu.MenuItems.Add(this.miFile);
 			this.mainMenu.MenuItems.Add(this.miMenu);
 			
-			// Form1
+			// SummaryForm
 			this.Text = "Summary";
 			this.ClientSize = new System.Drawing.Size( 176, 180 );
 			this.Controls.Add( listViewSummary );
@@ -558,7 +558,7 @@ namespace RenveRel.KeepWeightin
 			this.miExport.Text = "Export";
 			this.miExport.Click += new System.EventHandler(miExport_Click);
 
-			// listView1
+			// listViewSummary
 			this.listViewSummary.Columns.Add( this.columnHeader1 );
 			this.listViewSummary.Columns.Add( this.columnHeader2 );
 			this.listViewSummary.Dock = DockStyle.Fill;
@@ -585,7 +585,7 @@ namespace RenveRel.KeepWeightin
 		void miClose_Click(System.Object sender, System.EventArgs e)
 		{
 			// jump back to month-summary level
-			if ( iPocketPc && boMonthlySummaryMode == false )
+			if ( boPocketPc && boMonthlySummaryMode == false )
 			{
 				// In entry mode the left key returns to the month list instead of closing.
 				createSummaryForm();
