@@ -645,7 +645,6 @@ namespace RenveRel.KeepWeightin
 			if (File.Exists(strFile))
 			{
 				xmlDoc.Load(strFile);
-                XmlElement root = xmlDoc.DocumentElement;
 			}
 			else
 			{

@@ -233,7 +233,7 @@ namespace RenveRel.KeepWeightin
 		    {
 		    switch ((int)eEventArgs.KeyChar)
 			    {
-			    case 8: // Backspace
+			    case (int)Keys.Back:
 				    break;
 			    case 48: // 0
 			    case 49: // 1

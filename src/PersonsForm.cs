@@ -293,13 +293,13 @@ namespace RenveRel.KeepWeightin
 	    private void listViewPersons_KeyDown(object objSender, System.Windows.Forms.KeyEventArgs eEventArgs)
 		    {
 		    if (listViewPersons.SelectedIndices.Count < 1) {return;}
-		    // Key values 38 and 40 are Up and Down. Moving past the first or last item wraps focus
-		    // into the edit boxes instead of stopping.
-		    if (eEventArgs.KeyValue == 38 && (int)listViewPersons.SelectedIndices[0] == 0)
+		    // Moving Up past the first item or Down past the last wraps focus into the edit boxes
+		    // instead of stopping.
+		    if (eEventArgs.KeyValue == (int)Keys.Up && listViewPersons.SelectedIndices[0] == 0)
 			    {
 			    textBoxHeight.Focus();
 			    }
-		    if (eEventArgs.KeyValue == 40 && (int)listViewPersons.SelectedIndices[0] == listViewPersons.Items.Count - 1)
+		    if (eEventArgs.KeyValue == (int)Keys.Down && listViewPersons.SelectedIndices[0] == listViewPersons.Items.Count - 1)
 			    {
 			    textBoxName.Focus();
 			    }
@@ -360,7 +360,7 @@ namespace RenveRel.KeepWeightin
 		    // accepts a decimal point or a sign.
 		    switch ((int)eEventArgs.KeyChar)
 			    {
-			    case 8: // Backspace
+			    case (int)Keys.Back:
 				    break;
 			    case 48: // 0
 			    case 49: // 1
@@ -383,7 +383,7 @@ namespace RenveRel.KeepWeightin
 		    {
 		    switch ((int)eEventArgs.KeyChar)
 			    {
-			    case 8: // Backspace
+			    case (int)Keys.Back:
 				    break;
 			    case 48: // 0
 			    case 49: // 1

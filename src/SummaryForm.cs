@@ -4,8 +4,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using RenveRel.KeepWeightin;
-
 namespace RenveRel.KeepWeightin
 {
 	/// <summary>
